@@ -9,7 +9,6 @@ using EmbedIO;
 using SoldaNex.app.models;
 using SoldaNex.app.services;
 using SoldaNex.Clover;
-using SoldaNex.Lib;
 using com.clover.remotepay.sdk;
 
 namespace SoldaNex.app.controllers
@@ -226,6 +225,7 @@ namespace SoldaNex.app.controllers
                     response = cloverClient.currentCloseoutResponse;
                     break;
                 case "RetrieveResponse":
+                case "RetrievePaymentResponse":
                     response = cloverClient.currentRetrievePaymentResponse;
                     break;
             }
