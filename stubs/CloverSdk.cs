@@ -156,14 +156,16 @@ namespace com.clover.remotepay.sdk
 
         private static T Take<T>(T response, TransactionRequest request) where T : PaymentResponse
         {
-            var id = NewId();
-            payments[id] = new Payment
+            var payment = new Payment
             {
-                id = id, externalPaymentId = request.ExternalId, orderId = NewId(), transactionNo = NewId(),
+                id = NewId(), externalPaymentId = request.ExternalId, orderId = NewId(), transactionNo = NewId(),
                 tender = "Credit Card", cardholderName = "TEST CARD", cardType = "VISA", last4 = "1111", entryType = "EMV_CONTACT",
                 result = "SUCCESS", deviceId = deviceId, amount = request.Amount, createdTime = DateTime.UtcNow
             };
-            return Act(response, p => p.id == id);
+            payments[payment.id] = payment;
+            response.Payment = payment;
+            response.Success = true;
+            return response;
         }
 
         private static T Act<T>(T response, Func<Payment, bool> match, Action<Payment, T> act = null) where T : PaymentResponse
