@@ -52,6 +52,8 @@ namespace SoldaNex.Clover
 
         public void DoPrint(List<string> lines) => cloverConnector.PrintText(lines);
 
+        public void DoOpenCashDrawer() => cloverConnector.OpenCashDrawer(new OpenCashDrawerRequest());
+
         public void Disconnect()
         {
             cloverConnector?.Dispose();

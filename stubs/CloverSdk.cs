@@ -35,6 +35,7 @@ namespace com.clover.remotepay.sdk
         void RetrievePayment(RetrievePaymentRequest request);
         void Closeout(CloseoutRequest request);
         void PrintText(List<string> lines);
+        void OpenCashDrawer(OpenCashDrawerRequest request);
         void ResetDevice();
     }
 
@@ -69,6 +70,8 @@ namespace com.clover.remotepay.sdk
     class RetrievePaymentRequest { public string ExternalPaymentId; }
 
     class CloseoutRequest { }
+
+    class OpenCashDrawerRequest { }
 
     class Payment
     {
@@ -147,6 +150,8 @@ namespace com.clover.remotepay.sdk
         public void Closeout(CloseoutRequest request) => listener.OnCloseoutResponse(new CloseoutResponse { Success = true, BatchId = NewId() });
 
         public void PrintText(List<string> lines) => lines.ForEach(line => Console.WriteLine("Printer: " + line));
+
+        public void OpenCashDrawer(OpenCashDrawerRequest request) => Console.WriteLine("Cash drawer opened");
 
         public void ResetDevice() => Console.WriteLine("Device reset");
 

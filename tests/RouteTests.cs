@@ -110,10 +110,10 @@ namespace Tests
             var console = Console.Out;
             var printed = new StringWriter();
             Console.SetOut(printed);
-            await Post("clover/print-request", "{'Datas': ['Total 12.50', 'Thank you']}");
+            await Post("clover/print-request", "{'Datas': ['Total 12.50', 'Thank you'], 'IsOpenCashDrawer': true}");
             await Get("clover/reset-request");
             Console.SetOut(console);
-            Assert.Equal("Printer: Total 12.50\nPrinter: Thank you\nDevice reset\n", printed.ToString());
+            Assert.Equal("Printer: Total 12.50\nPrinter: Thank you\nCash drawer opened\nDevice reset\n", printed.ToString());
             Assert.Equal("Invalid data input", (string)(await Post("clover/print-request", ""))["message"]);
 
             await Get("clover/disconnect-request");

@@ -175,6 +175,10 @@ namespace SoldaNex.app.controllers
             if (m != null)
             {
                 cloverClient.DoPrint(m.Datas);
+                if (m.IsOpenCashDrawer)
+                {
+                    cloverClient.DoOpenCashDrawer();
+                }
                 return new ResponseModel
                 {
                     result = "OK",
