@@ -22,7 +22,7 @@ namespace SoldaNex.app.controllers
         }
 
         [Route(HttpVerbs.Get, "/app/status")]
-        public object GetCloverStatus()
+        public object GetAppStatus()
         {
 
             return true;
