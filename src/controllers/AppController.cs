@@ -62,14 +62,7 @@ namespace SoldaNex.app.controllers
         [Route(HttpVerbs.Get, "/app/clover-connect")]
         public object CloverConnect()
         {
-            var model = new AppSettingModel
-            {
-                ConnectionType = Settings.Default.connectionType,
-                AutoConnect = Settings.Default.autoconnect
-            };
-
-
-            if(model.ConnectionType == "USB")
+            if(Settings.Default.connectionType == "USB")
             {
              cloverClient.Connect("USB");
 
